@@ -1,0 +1,10 @@
+using System.Windows;
+
+namespace Projekt
+{
+
+    public partial class App : Application
+    {
+    }
+
+}
