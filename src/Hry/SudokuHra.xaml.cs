@@ -1,5 +1,5 @@
 using Projekt.Hry;
-using Projekt.Hry.SudokuVlastnosti;
+using static Projekt.Hry.SudokuVlastnosti;
 using Projekt.Třídy;
 using Projekt.Nastavení;
 using System;
@@ -34,13 +34,18 @@ namespace Projekt.Hry
         private Dictionary<XY, Číslo> čísla;
 
         private Border vybranéPolíčko;
+        /// <summary>
+        /// Políčka přepnutá dvojklikem na kandidátní čísla a kandidát naposledy zadaný klávesami.
+        /// </summary>
+        private HashSet<XY> kandidáti = new HashSet<XY>();
+        private string zadání = String.Empty;
 
         private Sudoku sudoku;
         private bool konecHry;
         private bool pauza;
         private string místoUložení = String.Empty;
         private DispatcherTimer časovač;
-        private Barvy barvy;
+        private Nastavení.Barvy barvy;
 
         public event PřiPauze PauzaVyvolána;
         public event PřiZměněČasu ČasZměněn;
@@ -111,7 +116,7 @@ namespace Projekt.Hry
         public Int16 Minuty { get; set; }
         public Byte Sekundy { get; set; }
 
-        public SudokuHra(Sudoku sudoku, Barvy barvy)
+        public SudokuHra(Sudoku sudoku, Nastavení.Barvy barvy)
         {
             if (sudoku == null)
                 throw new ArgumentNullException();
@@ -244,7 +249,7 @@ namespace Projekt.Hry
             DataContext = null;
             DataContext = this;
         }
-        public void ZměnaBarev(Barvy barvy)
+        public void ZměnaBarev(Nastavení.Barvy barvy)
         {
             this.barvy = barvy;
             ZměnaBarev();
@@ -267,6 +272,7 @@ namespace Projekt.Hry
             if (konecHry)
                 return;
 
+            zadání = String.Empty;
             if (vybranéPolíčko != null)
                 ObarvitPolíčko(vybranéPolíčko, barvaBuňka);
 
@@ -290,6 +296,31 @@ namespace Projekt.Hry
 
         private void RežimPolíčka(Border políčko)
         {
+            XY xy = souřadnice[políčko];
+            if (konecHry || sudoku.Přečti(xy).Vyplnění == Vyplnění.Předvyplněno)
+                return;
+
+            // Přepíná mezi zadáváním hodnoty a kandidátních čísel; políčko začne prázdné.
+            if (!kandidáti.Remove(xy))
+                kandidáti.Add(xy);
+            čísla[xy] = new Číslo(null, Vyplnění.Nevyplněno, null);
+            ((TextBlock)políčko.Child).Text = String.Empty;
+            zadání = String.Empty;
+
+            // První klik dvojkliku mohl vybrané políčko odznačit.
+            if (!políčko.Equals(vybranéPolíčko))
+                VybratPolíčko(políčko);
+        }
+
+        /// <summary>
+        /// Zobrazí kandidátní čísla políčka menším písmem.
+        /// </summary>
+        private void ZobrazitKandidáty(XY xy)
+        {
+            TextBlock text = (TextBlock)políčka[xy].Child;
+            text.Text = String.Empty;
+            text.TextWrapping = TextWrapping.Wrap;
+            text.Inlines.Add(new Run(String.Join(" ", čísla[xy].Čísla.OrderBy(k => k))) { FontSize = text.FontSize / 2 });
         }
 
         public bool Zkontrolovat()
@@ -380,6 +411,7 @@ namespace Projekt.Hry
         public void Restartovat()
         {
             VybratPolíčko(null);
+            kandidáti.Clear();
             for (byte y = 0; y < sudoku.Velikost; y++)
             {
                 for (byte x = 0; x < sudoku.Velikost; x++)
@@ -439,7 +471,7 @@ namespace Projekt.Hry
                     if (sudoku.Přečti(souřadnice).Vyplnění != Vyplnění.Předvyplněno)
                     {
                         Int32 délka = text.Text.Length;
-                        if (délka > 1)
+                        if (délka > 1 && !kandidáti.Contains(souřadnice))
                         { 
                             // For two-character text this keeps the first digit, e.g. "12" becomes
                             // "1".
@@ -513,6 +545,11 @@ namespace Projekt.Hry
             Match číslo = Regex.Match(e.Key.ToString(), @"^(D|NumPad)([0-9])$");
             if (číslo.Success)
             {
+                // Kandidáti se skládají z číslic stejně jako hodnota, od naposledy zadaného.
+                bool kandidát = kandidáti.Contains(souřadnice);
+                if (kandidát)
+                    text.Text = zadání;
+
                 if (sudoku.Přečti(souřadnice).Vyplnění != Vyplnění.Předvyplněno)
                 {
                     Byte číslo2 = Byte.Parse(číslo.Groups[2].Value);
@@ -556,11 +593,27 @@ namespace Projekt.Hry
                     // never match the pattern.
                     if (e.Handled)
                     {
-                        čísla[souřadnice] = new Číslo(Int32.Parse(text.Text), Vyplnění.Vyplněno, null);
+                        if (kandidát)
+                        {
+                            // Dvojčíslí (1 a 6 dává 16) nahradí kandidáta, kterého rozšířilo.
+                            List<int> kandidátní = čísla[souřadnice].Čísla;
+                            if (text.Text.Length == 2 && !kandidátní.Remove(Int32.Parse(zadání)))
+                                kandidátní.Add(Int32.Parse(zadání));
+                            if (!kandidátní.Remove(Int32.Parse(text.Text)))
+                                kandidátní.Add(Int32.Parse(text.Text));
+                            zadání = text.Text;
+                        }
+                        else
+                            čísla[souřadnice] = new Číslo(Int32.Parse(text.Text), Vyplnění.Vyplněno, null);
                         ObarvitPolíčko(vybranéPolíčko, barvaNezkontrolováno, true);
                     }
                 }
+
+                if (kandidát)
+                    ZobrazitKandidáty(souřadnice);
             }
+            else
+                zadání = String.Empty;
         }
 
         public void Uložit(string místoUložení)
@@ -662,7 +715,7 @@ namespace Projekt.Hry
             }
         }
 
-        public static SudokuHra Načíst(String místoUložení, Barvy barvy)
+        public static SudokuHra Načíst(String místoUložení, Nastavení.Barvy barvy)
         {
             // Files containing a DTD are rejected.
             using (XmlTextReader čtečka = new XmlTextReader(místoUložení) { DtdProcessing = DtdProcessing.Prohibit })
@@ -808,6 +861,11 @@ namespace Projekt.Hry
                         XY xy = new XY(x, y);
                         sudoku.čísla.Add(xy, new Číslo(hodnota, vyplněníPolíčka, čísla));
                         ((TextBlock)sudoku.políčka[xy].Child).Text = hodnota.ToString();
+                        if (čísla != null && čísla.Count > 0)
+                        {
+                            sudoku.kandidáti.Add(xy);
+                            sudoku.ZobrazitKandidáty(xy);
+                        }
                     }
                     čtečka.Skip();
                 }

@@ -80,31 +80,31 @@ namespace Projekt.Nastavení {
 
             sekce = "NováHra";
 
-            nastavení.NováHra.Obtížnost = (byte)(byte.TryParse(Přečti(sekce, ""), out hodnotaByte) && hodnotaByte<=6 ? hodnotaByte : 0);
-            nastavení.NováHra.Velikost = (byte)(byte.TryParse(Přečti(sekce, ""), out hodnotaByte) && hodnotaByte <= 12 ? hodnotaByte : 5);
-            nastavení.NováHra.Tvar = (byte)(byte.TryParse(Přečti(sekce, ""), out hodnotaByte) && hodnotaByte <= 1 ? hodnotaByte : 0);
-            nastavení.NováHra.Diagonálně = (Přečti(sekce, "") == "True");
-            nastavení.NováHra.Zdroj = (byte)(byte.TryParse(Přečti(sekce, ""), out hodnotaByte) && hodnotaByte <= 1 ? hodnotaByte : 0);
+            nastavení.NováHra.Obtížnost = (byte)(byte.TryParse(Přečti(sekce, "Obtížnost"), out hodnotaByte) && hodnotaByte<=6 ? hodnotaByte : 0);
+            nastavení.NováHra.Velikost = (byte)(byte.TryParse(Přečti(sekce, "Velikost"), out hodnotaByte) && hodnotaByte <= 12 ? hodnotaByte : 5);
+            nastavení.NováHra.Tvar = (byte)(byte.TryParse(Přečti(sekce, "Tvar"), out hodnotaByte) && hodnotaByte <= 1 ? hodnotaByte : 0);
+            nastavení.NováHra.Diagonálně = (Přečti(sekce, "Diagonálně") == "True");
+            nastavení.NováHra.Zdroj = (byte)(byte.TryParse(Přečti(sekce, "Zdroj"), out hodnotaByte) && hodnotaByte <= 1 ? hodnotaByte : 0);
             nastavení.NováHra.ZobrazovatVarování = nastavení.NováHra.Zdroj == 0;
 
             sekce = "Tisk";
 
-            nastavení.Tisk.Tiskárna = Přečti(sekce, "");
-            nastavení.Tisk.Kopií = (short)(short.TryParse(Přečti(sekce, ""), out hodnotaShort) && hodnotaShort >= 1 && hodnotaShort <= 999 ? hodnotaShort : 1);
-            nastavení.Tisk.Rozložení = (byte)(byte.TryParse(Přečti(sekce, ""), out hodnotaByte) && hodnotaByte <= 1 ? hodnotaByte : 0);
-            nastavení.Tisk.Barvy = (byte)(byte.TryParse(Přečti(sekce, ""), out hodnotaByte) && hodnotaByte <= 1 ? hodnotaByte : 0);
-            nastavení.Tisk.OkrajeVlevo = (short)(short.TryParse(Přečti(sekce, ""), out hodnotaShort) && hodnotaShort <= 999 ? hodnotaShort : 96);
-            nastavení.Tisk.OkrajeNahoře = (short)(short.TryParse(Přečti(sekce, ""), out hodnotaShort) && hodnotaShort <= 999 ? hodnotaShort : 96);
-            nastavení.Tisk.OkrajeVpravo = (short)(short.TryParse(Přečti(sekce, ""), out hodnotaShort) && hodnotaShort <= 999 ? hodnotaShort : 96);
-            nastavení.Tisk.OkrajeDole = (short)(short.TryParse(Přečti(sekce, ""), out hodnotaShort) && hodnotaShort <= 999 ? hodnotaShort : 96);
-            nastavení.Tisk.HraKTisku = (byte)(byte.TryParse(Přečti(sekce, ""), out hodnotaByte) && hodnotaByte <= 2 ? hodnotaByte : 0);
-            nastavení.Tisk.ZahrnoutŘešení = (Přečti(sekce, "") == "True");
+            nastavení.Tisk.Tiskárna = Přečti(sekce, "Tiskárna");
+            nastavení.Tisk.Kopií = (short)(short.TryParse(Přečti(sekce, "Kopií"), out hodnotaShort) && hodnotaShort >= 1 && hodnotaShort <= 999 ? hodnotaShort : 1);
+            nastavení.Tisk.Rozložení = (byte)(byte.TryParse(Přečti(sekce, "Rozložení"), out hodnotaByte) && hodnotaByte <= 1 ? hodnotaByte : 0);
+            nastavení.Tisk.Barvy = (byte)(byte.TryParse(Přečti(sekce, "Barvy"), out hodnotaByte) && hodnotaByte <= 1 ? hodnotaByte : 0);
+            nastavení.Tisk.OkrajeVlevo = (short)(short.TryParse(Přečti(sekce, "OkrajeVlevo"), out hodnotaShort) && hodnotaShort <= 999 ? hodnotaShort : 96);
+            nastavení.Tisk.OkrajeNahoře = (short)(short.TryParse(Přečti(sekce, "OkrajeNahoře"), out hodnotaShort) && hodnotaShort <= 999 ? hodnotaShort : 96);
+            nastavení.Tisk.OkrajeVpravo = (short)(short.TryParse(Přečti(sekce, "OkrajeVpravo"), out hodnotaShort) && hodnotaShort <= 999 ? hodnotaShort : 96);
+            nastavení.Tisk.OkrajeDole = (short)(short.TryParse(Přečti(sekce, "OkrajeDole"), out hodnotaShort) && hodnotaShort <= 999 ? hodnotaShort : 96);
+            nastavení.Tisk.HraKTisku = (byte)(byte.TryParse(Přečti(sekce, "HraKTisku"), out hodnotaByte) && hodnotaByte <= 2 ? hodnotaByte : 0);
+            nastavení.Tisk.ZahrnoutŘešení = (Přečti(sekce, "ZahrnoutŘešení") == "True");
 
             sekce = "Rozhraní";
 
             Třídy.Jazyk jazyk;
 
-            if ((Třídy.Jazyk.ZkusitNačíst(Přečti(sekce, ""), out jazyk))) {
+            if ((Třídy.Jazyk.ZkusitNačíst(Přečti(sekce, "Jazyk"), out jazyk))) {
                 nastavení.Rozhraní.Jazyk = jazyk;
 
                 if (nastavení.Rozhraní.Jazyk.StavTextů == Třídy.StavTextů.Neúplné) {
@@ -112,50 +112,50 @@ namespace Projekt.Nastavení {
                 }
             }
 
-            nastavení.Rozhraní.PauzaPřiDeaktivaci = (Přečti(sekce, "") != "False");
-            nastavení.Rozhraní.DotazPředUkončením = (Přečti(sekce, "") != "False");
-            nastavení.Rozhraní.KontrolovatAktualizace = (Přečti(sekce, "") != "False");
+            nastavení.Rozhraní.PauzaPřiDeaktivaci = (Přečti(sekce, "PauzaPřiDeaktivaci") != "False");
+            nastavení.Rozhraní.DotazPředUkončením = (Přečti(sekce, "DotazPředUkončením") != "False");
+            nastavení.Rozhraní.KontrolovatAktualizace = (Přečti(sekce, "KontrolovatAktualizace") != "False");
 
             sekce = "Barvy";
 
             try {
-                nastavení.Barvy.Buňka = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "")));
+                nastavení.Barvy.Buňka = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "Buňka")));
             }
             catch (Exception) {
             }
 
             try {
-                nastavení.Barvy.Ohraničení = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "")));
+                nastavení.Barvy.Ohraničení = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "Ohraničení")));
             }
             catch (Exception) {
             }
 
             try {
-                nastavení.Barvy.Výběr = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "")));
+                nastavení.Barvy.Výběr = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "Výběr")));
             }
             catch (Exception) {
             }
 
             try {
-                nastavení.Barvy.Předvyplněno = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "")));
+                nastavení.Barvy.Předvyplněno = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "Předvyplněno")));
             }
             catch (Exception) {
             }
 
             try {
-                nastavení.Barvy.Nezkontrolováno = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "")));
+                nastavení.Barvy.Nezkontrolováno = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "Nezkontrolováno")));
             }
             catch (Exception) {
             }
 
             try {
-                nastavení.Barvy.Dobře = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "")));
+                nastavení.Barvy.Dobře = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "Dobře")));
             }
             catch (Exception) {
             }
 
             try {
-                nastavení.Barvy.Špatně = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "")));
+                nastavení.Barvy.Špatně = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Přečti(sekce, "Špatně")));
             }
             catch (Exception) {
             }

@@ -200,7 +200,7 @@ namespace Projekt.Okna
         // Size is the combo index plus 4. For example, index 5 gives 9 and index 0 gives 4.
         int velikost = nastavení.NováHra.Velikost + 4;
         // Any shape index other than 0 means the shaped variant.
-        SudokuVlastnosti.Tvar tvar = (nastavení.NováHra.Tvar == 0 ? SudokuVlastnosti.Tvar.Pravidelný : SudokuVlastnosti.Tvar.Tvarový);
+        SudokuVlastnosti.Tvar tvar = (nastavení.NováHra.Tvar == 0 ? SudokuVlastnosti.Tvar.Pravidelný : SudokuVlastnosti.Tvar.Nepravidelný);
         SudokuVlastnosti.Zdroj zdroj = (nastavení.NováHra.Zdroj == 1 ? SudokuVlastnosti.Zdroj.Generátor : SudokuVlastnosti.Zdroj.Databáze);
         SudokuVlastnosti.Obtížnost obtížnost = SudokuVlastnosti.Obtížnost.Náhodná;
 

@@ -23,7 +23,7 @@ namespace Projekt.Okna {
 			get { return this.jazyk; }
 		}
 		
-		public NováHra(Nastavení.NováHra nastavení, Jazyk jazyk) {
+		public NováHra(Projekt.Nastavení.NováHra nastavení, Jazyk jazyk) {
 			this.InitializeComponent();
 			this.jazyk = jazyk;
 			

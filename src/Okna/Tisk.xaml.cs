@@ -8,10 +8,8 @@ using System.Text.RegularExpressions;
 using WForms = System.Windows.Forms;
 using System.Drawing.Printing;
 using System.Printing;
-using Translations = Projekt.Properties.Resources;
 using Projekt.Třídy;
 using Projekt.Hry;
-using Projekt.Nastavení;
 
 namespace Projekt.Okna
 {
@@ -33,13 +31,13 @@ namespace Projekt.Okna
 		private Viewbox maléŘešení, maléŘešeníBW;
 		private TextBlock reklama;
 		private FixedDocument dokument;
-		private Nastavení.Tisk nastavení;
+		private Projekt.Nastavení.Tisk nastavení;
 		public Jazyk Jazyk							{ get { return jazyk; } }
 		
 		#region Konstruktor
 		
 		/// <summary> Inicializace okna </summary>
-		public Tisk(Jazyk jazyk, SudokuHra hra, Nastavení.Tisk nastavení)
+		public Tisk(Jazyk jazyk, SudokuHra hra, Projekt.Nastavení.Tisk nastavení)
 		{
 			InitializeComponent();
 			this.hra = hra;

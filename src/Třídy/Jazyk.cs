@@ -191,7 +191,8 @@ namespace Projekt.Třídy
             "updateDialog.webException.title",
             "updateDialog.webException.text",
             "beforeExitDialog.title",
-            "beforeExitDialog.text"
+            "beforeExitDialog.text",
+            "exceptions.incorrectFileFormat"
         };
 
         private Jazyk(string jméno, string kód, Dictionary<string, string> texty)
@@ -327,7 +328,7 @@ namespace Projekt.Třídy
             // One "key = value" pair per line. The key ends at the first '=' and is trimmed; the
             // value may contain '=' or be empty; lines without '=' are ignored. Example: "
             // game.pause = Pauza " gives key "game.pause" and value "Pauza".
-            MatchCollection matches = Regex.Matches(obsahSouboru, @"^\s*?(.+?)\s*?=\s*?(.*?)\s*?$", RegexOptions.Multiline);
+            MatchCollection matches = Regex.Matches(obsahSouboru, @"^\s*?(.+?)\s*?=[ \t]*(.*?)\s*?$", RegexOptions.Multiline);
             if (matches.Count < 1)
             {
                 throw new InvalidDataException("Language file has an incorrect format.");

@@ -1,0 +1,11 @@
+namespace Projekt.Hry
+{
+    /// <summary>
+    /// Barvy tisku
+    /// </summary>
+    public enum Barvy
+    {
+        Barevně,
+        Černobíle
+    }
+}
