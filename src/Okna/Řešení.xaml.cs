@@ -23,10 +23,10 @@ namespace Projekt.Okna
 			InitializeComponent();
 			// With an owner, CenterOwner centres the window on the main window.
 			Owner = Application.Current.MainWindow;
+			this.jazyk = jazyk;
 			DataContext = this;
 			// The Viewbox scales the grid to the window size.
 			hra.Child = sudoku;
-			this.jazyk = jazyk;
 		}
 
 		/// <summary> Konec </summary>
