@@ -100,7 +100,7 @@ namespace Projekt.Tests
     public class AktualizaceTests
     {
         /// <summary>
-        /// Adresa seznamu verzí z HlavníOkno
+        /// Cesta seznamu verzí z HlavníOkno, přes HTTP, které zástupce obslouží
         /// </summary>
         private const string Adresa = "http://updates.example/app_versions/program_SVLogik.xml";
 

@@ -35,6 +35,10 @@ namespace Projekt.Hry
         /// </summary>
         private Vyplnění[,] vyplnění;
         private Random náhoda = new Random();
+        /// <summary>
+        /// Guards the hand-over of a finished task's results against the cancellation after the race.
+        /// </summary>
+        private object zámekVýsledků = new object();
 
         // promněně pro generování hry
         private int? min;
@@ -190,17 +194,22 @@ namespace Projekt.Hry
                         for (int i = 0; i < úkoly.Length; i++)
                         {
                             // Passing the token also keeps tasks that have not started yet from
-                            // running at all.
+                            // running at all. Each task gets its own generator, since Random is not
+                            // thread-safe.
+                            Random náhodaÚkolu = new Random(náhoda.Next());
                             úkoly[i] = Task.Factory.StartNew(() =>
                             {
-                                VygenerovatŘešení(token);
+                                VygenerovatŘešení(token, náhodaÚkolu);
                             }, token);
                         }
 
                         // Returns when the first task ends. Cancel then asks the rest to stop at
                         // their next token check.
                         Task.WaitAny(úkoly);
-                        informace.Cancel();
+                        lock (zámekVýsledků)
+                        {
+                            informace.Cancel();
+                        }
 
                     #endregion
 
@@ -376,7 +385,7 @@ namespace Projekt.Hry
         /// <summary>
         /// Vygeneruje řešení
         /// </summary>
-        private void VygenerovatŘešení(CancellationToken token)
+        private void VygenerovatŘešení(CancellationToken token, Random náhoda)
         {
             List<List<XY>> oblasti = new List<List<XY>>();
             Vyplnění[,] vyplněnía = new Vyplnění[velikost, velikost];
@@ -630,16 +639,20 @@ namespace Projekt.Hry
                 pokusů++;
             }
 
-            if (token.IsCancellationRequested)
+            // Results go to the fields only after a last cancellation check, under the same lock
+            // as the cancellation, so no task writes once the board is being thinned. Until then
+            // each task works on its own local arrays and region list.
+            lock (zámekVýsledků)
             {
-               return;
+                if (token.IsCancellationRequested)
+                {
+                    return;
+                }
+
+                this.oblasti = oblasti;
+                this.vyplnění = vyplněnía;
+                this.čísla = číslaa;
             }
-            
-            // Results go to the fields only after a last cancellation check. Until then each task
-            // works on its own local arrays and region list.
-            this.oblasti = oblasti;
-            this.vyplnění = vyplněnía;
-            this.čísla = číslaa;
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace Projekt.Okna
   public partial class HlavníOkno : Window
   {
     private Program program = new Program("SVLogik", new byte[]{ 1, 0, 0 },
-      "http://updates.example/app_versions/program_SVLogik.xml");
+      "https://updates.example/app_versions/program_SVLogik.xml");
     private Jazyk jazyk;
     private Window otevřenéOkno;
     private Řešení oknoŘešení;
@@ -418,7 +418,7 @@ namespace Projekt.Okna
     {
       try
       {
-        // Game buttons stay disabled after auto-solving until a restart or a new game.
+        // Game buttons stay disabled after auto-solving until a restart, a new game or a load.
         NastavitEnabledHerníTlačítka(false);
 
         sudoku.Řešení();
@@ -591,6 +591,7 @@ namespace Projekt.Okna
           Sudoku = nové;
           hra.Children.Add(sudoku);
           časomíra.Text = (sudoku.Minuty).ToString() + ":" + ((sudoku.Sekundy).ToString("00"));
+          NastavitEnabledHerníTlačítka(true);
 
           Pauza();
         }

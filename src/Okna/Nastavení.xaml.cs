@@ -42,7 +42,7 @@ namespace Projekt.Okna {
             Třídy.Jazyk jazyk;
 
             foreach (var datoteka in datoteky) {
-                if (Třídy.Jazyk.ZkusitNačíst(datoteka.Name.Substring(0, 2), out jazyk)) {
+                if (Třídy.Jazyk.ZkusitNačíst(System.IO.Path.GetFileNameWithoutExtension(datoteka.Name), out jazyk)) {
                     if (jazyk.StavTextů != StavTextů.Úplné) { jazyk.DoplnitTexty("en"); }
                     jazyky.Add(jazyk.Jméno, jazyk);
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -274,22 +275,26 @@ namespace Projekt.Okna
 		{
 			SestavDokument(true);
 			
-			// Settings are written only here; closing without printing keeps the old ones.
+			// Settings are written only here; closing without printing keeps the old ones. A count
+			// beyond the short range is capped, and a margin that is empty or beyond it counts as 0,
+			// as in the preview.
+			short číslo;
 			nastavení.Tiskárna                 = ((ComboBoxItem)tiskárna.SelectedItem).Content.ToString();
-			nastavení.Kopií                    = short.Parse(kopií.Text);
+			nastavení.Kopií                    = short.TryParse(kopií.Text, out číslo) ? číslo : short.MaxValue;
 			nastavení.Rozložení                = (byte)(naVýšku.IsChecked  == true ? 0 : 1);
 			nastavení.Barvy                    = (byte)(barevně.IsChecked == true  ? 0 : 1);
-			nastavení.OkrajeVlevo              = short.Parse(vlevo.Text);
-			nastavení.OkrajeNahoře             = short.Parse(nahoře.Text);
-			nastavení.OkrajeVpravo             = short.Parse(vpravo.Text);
-			nastavení.OkrajeDole               = short.Parse(dole.Text);
+			nastavení.OkrajeVlevo              = short.TryParse(vlevo.Text, out číslo) ? číslo : (short)0;
+			nastavení.OkrajeNahoře             = short.TryParse(nahoře.Text, out číslo) ? číslo : (short)0;
+			nastavení.OkrajeVpravo             = short.TryParse(vpravo.Text, out číslo) ? číslo : (short)0;
+			nastavení.OkrajeDole               = short.TryParse(dole.Text, out číslo) ? číslo : (short)0;
 			nastavení.HraKTisku                = (byte)hraKTisku.SelectedIndex;
 			nastavení.ZahrnoutŘešení           = zahrnoutŘešení.IsChecked == true;
 			
 			PrintDialog tisk                   = new PrintDialog();
-			// The queue is looked up by the chosen name on the local print server.
-			tisk.PrintQueue                    = new LocalPrintServer().GetPrintQueue(((ComboBoxItem)tiskárna.SelectedItem).Content.ToString());
-			tisk.PrintTicket.CopyCount         = int.Parse(kopií.Text);
+			// The queue is looked up by the chosen name among the local and connected (network) queues.
+			tisk.PrintQueue                    = new LocalPrintServer().GetPrintQueues(new[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections })
+				.First(fronta => fronta.FullName == nastavení.Tiskárna);
+			tisk.PrintTicket.CopyCount         = nastavení.Kopií;
 			tisk.PrintTicket.OutputColor       = barevně.IsChecked == true ? OutputColor.Color : OutputColor.Grayscale;
 			tisk.PrintTicket.PageOrientation   = naVýšku.IsChecked == true ? PageOrientation.Portrait : PageOrientation.Landscape;
 			tisk.PrintDocument(dokument.DocumentPaginator, "Sudoku");

@@ -256,10 +256,10 @@ namespace Projekt.Třídy
                 }
 
                 Jazyk načítanýJazyk;
-                // The code passed to Načíst is the first two characters of the file name, and
+                // The code passed to Načíst is the file name without its extension, and
                 // files that fail to load are skipped. Entries are keyed by the code declared
                 // inside the file, so two files declaring the same language.code make Add throw.
-                if (ZkusitNačíst(fileInfo.Name.Substring(0, 2), out načítanýJazyk))
+                if (ZkusitNačíst(Path.GetFileNameWithoutExtension(fileInfo.Name), out načítanýJazyk))
                 {
                     doplnění.Add(načítanýJazyk.kód, načítanýJazyk);
                 }
