@@ -276,8 +276,8 @@ namespace Projekt.Okna
 			SestavDokument(true);
 			
 			// Settings are written only here; closing without printing keeps the old ones. A count
-			// beyond the short range is capped, and a margin that is empty or beyond it counts as 0,
-			// as in the preview.
+			// beyond the short range is capped. A margin beyond it counts as 0, and so does an empty
+			// one, as in the preview.
 			short číslo;
 			nastavení.Tiskárna                 = ((ComboBoxItem)tiskárna.SelectedItem).Content.ToString();
 			nastavení.Kopií                    = short.TryParse(kopií.Text, out číslo) ? číslo : short.MaxValue;
