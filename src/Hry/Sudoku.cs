@@ -983,16 +983,13 @@ namespace Projekt.Hry
         /// <returns>vrací pravda nepravda pole pro každou hranu</returns>
         public bool[] Ohraničení(XY políčko)
         {
-            bool[] ohraničení;
-
             foreach (List<XY> oblast in oblasti)
             {
                 if (oblast.Contains(políčko))
                 {
                     // Order is [left, top, right, bottom]. An edge is a border when the neighbour
                     // is outside the cell's region, which includes outside the grid.
-                    ohraničení = new bool[] { !oblast.Contains(new XY(políčko.X - 1, políčko.Y)), !oblast.Contains(new XY(políčko.X, políčko.Y - 1)), !oblast.Contains(new XY(políčko.X + 1, políčko.Y)), !oblast.Contains(new XY(políčko.X, políčko.Y + 1)) };
-                    return ohraničení;
+                    return new bool[] { !oblast.Contains(new XY(políčko.X - 1, políčko.Y)), !oblast.Contains(new XY(políčko.X, políčko.Y - 1)), !oblast.Contains(new XY(políčko.X + 1, políčko.Y)), !oblast.Contains(new XY(políčko.X, políčko.Y + 1)) };
                 }
             }
 

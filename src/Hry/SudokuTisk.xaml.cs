@@ -94,7 +94,7 @@ namespace Projekt.Hry {
                 byte hodnota;
                 Color původní_barva = barva.Color;
 
-                hodnota = (byte)((původní_barva.R * 0.3) + (barva.Color.G * 0.59) + (barva.Color.B * 0.11));
+                hodnota = (byte)((původní_barva.R * 0.3) + (původní_barva.G * 0.59) + (původní_barva.B * 0.11));
 
                 return new SolidColorBrush(Color.FromRgb(hodnota, hodnota, hodnota));
             }

@@ -273,7 +273,7 @@ namespace Projekt.Okna
           Pauza();
 
           if (y.Error is SudokuNotFoundException)
-            ZpracovatVýjimku((string)Jazyk["sudokuNotFoundDialog.text"], (string)Jazyk["sudokuNotFoundDialog.title"]);
+            ZpracovatVýjimku(Jazyk["sudokuNotFoundDialog.text"], Jazyk["sudokuNotFoundDialog.title"]);
           else if (y.Error is WebException)
             ZpracovatVýjimku(Jazyk["sudokuWebException.text"], Jazyk["sudokuWebException.title"]);
           else if (y.Error != null)
@@ -328,8 +328,8 @@ namespace Projekt.Okna
               if (program.NováVerze[2] != 0)
                 verzeProgramu += "." + program.NováVerze[2];
 
-              string titulek = Regex.Replace((string)Jazyk["updateDialog.found.title"], "%version%", verzeProgramu);
-              string zpráva = Regex.Replace((string)Jazyk["updateDialog.found.text"], "%version%", verzeProgramu);
+              string titulek = Regex.Replace(Jazyk["updateDialog.found.title"], "%version%", verzeProgramu);
+              string zpráva = Regex.Replace(Jazyk["updateDialog.found.text"], "%version%", verzeProgramu);
 
               MessageBoxResult volba = MessageBox.Show(this, zpráva, titulek, MessageBoxButton.YesNo,
                 MessageBoxImage.Question);
@@ -471,7 +471,7 @@ namespace Projekt.Okna
 
           // Time is formatted m:ss, and minutes are not capped. For example, 75 min 7 s gives
           // "75:07".
-          string text = Regex.Replace((string)Jazyk["solvedDialog.text"], "%time%",
+          string text = Regex.Replace(Jazyk["solvedDialog.text"], "%time%",
             sudoku.Minuty.ToString() + ":" + sudoku.Sekundy.ToString("00"));
           MessageBox.Show(this, text, Jazyk["solvedDialog.title"], MessageBoxButton.OK,
             MessageBoxImage.Asterisk);

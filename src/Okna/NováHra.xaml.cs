@@ -37,9 +37,9 @@ namespace Projekt.Okna {
 				this.velikost.Items.Add(item);
 			}
 			
-			this.obtížnost.SelectedIndex = (int)nastavení.Obtížnost;
-			this.velikost.SelectedIndex = (int)nastavení.Velikost;
-			this.tvar.SelectedIndex = (int)nastavení.Tvar;
+			this.obtížnost.SelectedIndex = nastavení.Obtížnost;
+			this.velikost.SelectedIndex = nastavení.Velikost;
+			this.tvar.SelectedIndex = nastavení.Tvar;
 			this.diagonálně.IsChecked = nastavení.Diagonálně;
 			
 			// False when the generator is already the saved source, so the dialog pops up only

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using HvězdičkovéNastavení = System.Windows.GridLength;
 
 using Projekt.Hry;
 using Projekt.Třídy;

@@ -334,7 +334,7 @@ namespace Projekt.Třídy
                 throw new InvalidDataException("Language file has an incorrect format.");
             }
 
-            var texty = new System.Collections.Generic.Dictionary<string, string>();
+            var texty = new Dictionary<string, string>();
             string jméno = string.Empty;
             string kód_ = string.Empty;
             foreach (Match match in matches)
