@@ -105,7 +105,7 @@ namespace Projekt.Okna
         if (jazyk == null)
         {
           MessageBox.Show("Any language files not found.", "Error", MessageBoxButton.OK,
-            MessageBoxImage.Hand);
+            MessageBoxImage.Error);
           Close();
           return;
         }
@@ -346,7 +346,7 @@ namespace Projekt.Okna
             }
             else if (zobrazitAktuálníVerzi)
               MessageBox.Show(this, Jazyk["updateDialog.notFound.text"], Jazyk["updateDialog.notFound.title"],
-                MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                MessageBoxButton.OK, MessageBoxImage.Information);
           }
         };
         bw.RunWorkerAsync();
@@ -474,7 +474,7 @@ namespace Projekt.Okna
           string text = Regex.Replace(Jazyk["solvedDialog.text"], "%time%",
             sudoku.Minuty.ToString() + ":" + sudoku.Sekundy.ToString("00"));
           MessageBox.Show(this, text, Jazyk["solvedDialog.title"], MessageBoxButton.OK,
-            MessageBoxImage.Asterisk);
+            MessageBoxImage.Information);
         }
       }
       catch (Exception ex)
@@ -739,7 +739,7 @@ namespace Projekt.Okna
     /// </summary>
     public static void ZpracovatVýjimku(string text, string title = "Warning")
     {
-      MessageBox.Show(Application.Current.MainWindow, text, title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+      MessageBox.Show(Application.Current.MainWindow, text, title, MessageBoxButton.OK, MessageBoxImage.Warning);
     }
   }
 }

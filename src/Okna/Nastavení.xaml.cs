@@ -88,8 +88,8 @@ namespace Projekt.Okna {
         }
 
         private void Varování(object sender, EventArgs e) {
-            System.Windows.MessageBox.Show(this, Jazyk["settings.interface.language.warningDialog.text"],
-                Jazyk["settings.interface.language.warningDialog.title"], System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
+            MessageBox.Show(this, Jazyk["settings.interface.language.warningDialog.text"],
+                Jazyk["settings.interface.language.warningDialog.title"], MessageBoxButton.OK, MessageBoxImage.Warning);
 
             nastavení.Rozhraní.ZobrazovatVarování = false;
         }
