@@ -216,13 +216,13 @@ namespace Projekt.Hry
                         #region Ubírání
 
                         bool konec = false;
-                        bool jeŽrejmě;
+                        bool ubráno;
 
                         // Passes repeat while the previous pass managed to remove at least one
                         // cell. A cell that failed once may succeed after other cells changed.
                         do
                         {
-                            jeŽrejmě = false;
+                            ubráno = false;
 
                             List<XY> zkoumaná = new List<XY>();
 
@@ -242,15 +242,15 @@ namespace Projekt.Hry
                             // začne kontrolu
                             while (zkoumaná.Count != 0 && !konec)
                             {
-                                XY non = zkoumaná[náhoda.Next(0, zkoumaná.Count)];
+                                XY vybrané = zkoumaná[náhoda.Next(0, zkoumaná.Count)];
 
                                 // Hide first, then test. If the puzzle stops being uniquely
                                 // solvable the cell is shown again below.
-                                vyplnění[non.X, non.Y] = SudokuVlastnosti.Vyplnění.Nevyplněno;
+                                vyplnění[vybrané.X, vybrané.Y] = SudokuVlastnosti.Vyplnění.Nevyplněno;
 
                                 if (Jednoznačné())
                                 {
-                                    jeŽrejmě = true;
+                                    ubráno = true;
 
                                     if (jednorázové.HasValue)
                                     {
@@ -264,14 +264,14 @@ namespace Projekt.Hry
                                 }
                                 else
                                 {
-                                    vyplnění[non.X, non.Y] = SudokuVlastnosti.Vyplnění.Vyplněno;
+                                    vyplnění[vybrané.X, vybrané.Y] = SudokuVlastnosti.Vyplnění.Vyplněno;
                                 }
                                 
                                 // Each filled cell is tried at most once per pass.
-                                zkoumaná.Remove(non);
+                                zkoumaná.Remove(vybrané);
                             }
                         }
-                        while (jeŽrejmě && !konec);
+                        while (ubráno && !konec);
                         #endregion
                     }
                     // provede celý cyklus dle kontroly, zda chtěná obtížnost odpovídá počtu vyplněných políček
@@ -300,11 +300,11 @@ namespace Projekt.Hry
                     žádost.Timeout = 16000;
 
                     using (HttpWebResponse odpověď = (HttpWebResponse)žádost.GetResponse())
-                    using (Stream data1 = odpověď.GetResponseStream())
+                    using (Stream proudOdpovědi = odpověď.GetResponseStream())
 
                     {
-                        StreamReader čte = new StreamReader(data1);
-                        string textŽádosti = čte.ReadToEnd();
+                        StreamReader čtečka = new StreamReader(proudOdpovědi);
+                        string textŽádosti = čtečka.ReadToEnd();
 
                         // "zadne" is the reply for no matching puzzle. Network failures are not
                         // caught here and reach the caller.
@@ -325,10 +325,10 @@ namespace Projekt.Hry
                                 this.oblasti.Add(new List<XY>());
                             }
 
-                            string[] natěstoĎeleno = textŽádosti.Split('|');
+                            string[] položky = textŽádosti.Split('|');
 
                             // The reply must hold exactly n*n items separated by '|'.
-                            if (natěstoĎeleno.Length != this.velikost * this.velikost)
+                            if (položky.Length != this.velikost * this.velikost)
                             {
                                 throw new InvalidDataException();
                             }
@@ -338,7 +338,7 @@ namespace Projekt.Hry
                             int x = -1;
                             int y = 0;
 
-                            foreach (string část in natěstoĎeleno)
+                            foreach (string část in položky)
                             {
                                 x++;
 
@@ -388,8 +388,8 @@ namespace Projekt.Hry
         private void VygenerovatŘešení(CancellationToken token, Random náhoda)
         {
             List<List<XY>> oblasti = new List<List<XY>>();
-            Vyplnění[,] vyplněnía = new Vyplnění[velikost, velikost];
-            int[,] číslaa = new int[velikost, velikost];
+            Vyplnění[,] vyplněníÚkolu = new Vyplnění[velikost, velikost];
+            int[,] číslaÚkolu = new int[velikost, velikost];
 
             // Regular regions are shared from the constructor. Irregular ones are built locally
             // below.
@@ -449,7 +449,7 @@ namespace Projekt.Hry
                             // slots.
                             for (int x = 1; x < velikost; x++)
                             {
-                                bool sousedNaleze = false;
+                                bool sousedNalezen = false;
 
                                 // výčet do 0 a poté odečítání pro uzamknutí již použitých políček
                                 bool[] výčetLimitu = new bool[x];
@@ -464,12 +464,12 @@ namespace Projekt.Hry
 
                                     int[] otevřené = new int[výčetLimitu.Count(s => s == false)];
 
-                                    int position = 0;
+                                    int pozice = 0;
                                     for (int z = 0; z < x; z++)
                                     {
                                         if (výčetLimitu[z] == false)
                                         {
-                                            otevřené[position++] = z;
+                                            otevřené[pozice++] = z;
                                         }
                                     }
 
@@ -487,43 +487,43 @@ namespace Projekt.Hry
 
                                         int[] otevřenéSměry = new int[výčetSměrů.Count(s => s == false)];
 
-                                        int position2 = 0;
+                                        int poziceSměru = 0;
                                         for (int z = 0; z < 4; z++)
                                         {
                                             if (výčetSměrů[z] == false)
                                             {
-                                                otevřenéSměry[position2++] = z;
+                                                otevřenéSměry[poziceSměru++] = z;
                                             }
                                         }
 
                                         int vybranýSměr = otevřenéSměry[náhoda.Next(0, otevřenéSměry.Length)];
                                         výčetSměrů[vybranýSměr] = true;
 
-                                        XY? mezi = zkouménýSoused.Posun((XY.Směr)(vybranýSměr * 2), 1, 0, 0, velikost - 1, velikost - 1);
+                                        XY? soused = zkouménýSoused.Posun((XY.Směr)(vybranýSměr * 2), 1, 0, 0, velikost - 1, velikost - 1);
 
-                                        if (mezi != null)
+                                        if (soused != null)
                                         {
-                                            if (nováOblast.Contains(mezi.Value) == false)
+                                            if (nováOblast.Contains(soused.Value) == false)
                                             {
-                                                if (použité[mezi.Value.X, mezi.Value.Y] == false)
+                                                if (použité[soused.Value.X, soused.Value.Y] == false)
                                                 {
-                                                    nováOblast.Add(mezi.Value);
-                                                    použité[mezi.Value.X, mezi.Value.Y] = true;
-                                                    sousedNaleze = true;
+                                                    nováOblast.Add(soused.Value);
+                                                    použité[soused.Value.X, soused.Value.Y] = true;
+                                                    sousedNalezen = true;
                                                     break;
                                                 }
                                             }
                                         }
                                     }
 
-                                    if (sousedNaleze)
+                                    if (sousedNalezen)
                                     {
                                         break;
                                     }
                                 }
                                 // No member of the region has a free neighbour left, so the whole
                                 // region set is thrown away and rebuilt from scratch.
-                                if (sousedNaleze == false)
+                                if (sousedNalezen == false)
                                 {
                                     chyba = true;
                                     break;
@@ -543,15 +543,15 @@ namespace Projekt.Hry
                 zopakovat = false;
 
                 // vynuluje pole
-                číslaa = new int[velikost, velikost];
-                vyplněnía = new Vyplnění[velikost, velikost];
+                číslaÚkolu = new int[velikost, velikost];
+                vyplněníÚkolu = new Vyplnění[velikost, velikost];
 
                 for (int x = 0; x < velikost; x++)
                 {
                     for (int y = 0; y < velikost; y++)
                     {
-                        číslaa[x, y] = 0;
-                        vyplněnía[x, y] = SudokuVlastnosti.Vyplnění.Nevyplněno;
+                        číslaÚkolu[x, y] = 0;
+                        vyplněníÚkolu[x, y] = SudokuVlastnosti.Vyplnění.Nevyplněno;
                     }
                 }
 
@@ -562,7 +562,7 @@ namespace Projekt.Hry
                 }
 
                 // hlavní proces, počínaní generování pole hry Sudoku
-                while (!zopakovat && PočetVyplněných(vyplněnía) != velikost * velikost)
+                while (!zopakovat && PočetVyplněných(vyplněníÚkolu) != velikost * velikost)
                 {
                     // Empty cells are bucketed by how many values they still allow, with index =
                     // count - 1. Picking from the lowest non-empty bucket fills the most
@@ -583,11 +583,11 @@ namespace Projekt.Hry
                     {
                         for (int y = 0; y < velikost; y++)
                         {
-                            if (číslaa[x, y] == 0)
+                            if (číslaÚkolu[x, y] == 0)
                             {
                                 XY místo = new XY(x, y);
 
-                                int počet = PočetMožných(místo, vyplněnía, číslaa, oblasti);
+                                int počet = PočetMožných(místo, vyplněníÚkolu, číslaÚkolu, oblasti);
 
                                 // An empty cell with no possible value is a dead end. The fill
                                 // restarts from an empty grid and counts one more attempt.
@@ -617,18 +617,18 @@ namespace Projekt.Hry
                     // The loop condition ensures one exists.
                     zopakovat = true;
 
-                    foreach (List<XY> POLE in zásobník)
+                    foreach (List<XY> přihrádka in zásobník)
                     {
-                        if (POLE.Count != 0)
+                        if (přihrádka.Count != 0)
                         {
-                            XY vybrat = POLE[náhoda.Next(0, POLE.Count)];
+                            XY vybrat = přihrádka[náhoda.Next(0, přihrádka.Count)];
 
-                            int[] možné = Možné(vybrat, vyplněnía, číslaa, oblasti);
+                            int[] možné = Možné(vybrat, vyplněníÚkolu, číslaÚkolu, oblasti);
                             // A random candidate from the chosen cell. The array is non-empty
                             // because zero-candidate cells ended the pass above.
-                            číslaa[vybrat.X, vybrat.Y] = možné[náhoda.Next(0, možné.Length)];
+                            číslaÚkolu[vybrat.X, vybrat.Y] = možné[náhoda.Next(0, možné.Length)];
 
-                            vyplněnía[vybrat.X, vybrat.Y] = SudokuVlastnosti.Vyplnění.Vyplněno;
+                            vyplněníÚkolu[vybrat.X, vybrat.Y] = SudokuVlastnosti.Vyplnění.Vyplněno;
 
                             zopakovat = false;
                             break;
@@ -650,8 +650,8 @@ namespace Projekt.Hry
                 }
 
                 this.oblasti = oblasti;
-                this.vyplnění = vyplněnía;
-                this.čísla = číslaa;
+                this.vyplnění = vyplněníÚkolu;
+                this.čísla = číslaÚkolu;
             }
         }
 
@@ -1051,20 +1051,20 @@ namespace Projekt.Hry
 
             for (int x = 0; x < velikost; x++)
             {
-                Číslo sudoku = (čísla) ? Přečti(new XY(x, y)) : default(Číslo);
+                Číslo číslo = (čísla) ? Přečti(new XY(x, y)) : default(Číslo);
 
                 if (čísla)
                 {
-                    if (sudoku.Vyplnění == SudokuVlastnosti.Vyplnění.Vyplněno || řešení)
+                    if (číslo.Vyplnění == SudokuVlastnosti.Vyplnění.Vyplněno || řešení)
                     {
                         // One-digit values get a leading space so every cell is three characters
                         // wide.
-                        if (sudoku.Hodnota < 10 && sudoku.Hodnota != null)
+                        if (číslo.Hodnota < 10 && číslo.Hodnota != null)
                         {
                             vypisovaný += " ";
                         }
 
-                        vypisovaný += sudoku.Hodnota;
+                        vypisovaný += číslo.Hodnota;
                         vypisovaný += " ";
                     }
                     else
@@ -1161,58 +1161,58 @@ namespace Projekt.Hry
                 {
                     // Flags are [left, top, right, bottom]; index 0 and 1 of this cell feed the
                     // junction to its left, index 1 also decides the run after it.
-                    bool[] ohraničeníPředchozí = Ohraničení(new XY(x, y));
+                    bool[] ohraničeníPolíčka = Ohraničení(new XY(x, y));
 
                     if (x != 0)
                     {
-                        bool[] ohraničeníPředchozíPředchozí = Ohraničení(new XY(x - 1, y - 1));
+                        bool[] ohraničeníVlevoNahoře = Ohraničení(new XY(x - 1, y - 1));
 
                         // The four arms of this junction come from two cells: the left edge of
                         // cell (x, y) is the down arm, its top edge the right arm, the right edge
                         // of cell (x-1, y-1) the up arm and its bottom edge the left arm. For
                         // example, down and right only gives '┌'. A junction with one arm or none
                         // falls through to the space.
-                        if (ohraničeníPředchozí[0] == true && ohraničeníPředchozí[1] == true && ohraničeníPředchozíPředchozí[2] == true && ohraničeníPředchozíPředchozí[3] == true)
+                        if (ohraničeníPolíčka[0] == true && ohraničeníPolíčka[1] == true && ohraničeníVlevoNahoře[2] == true && ohraničeníVlevoNahoře[3] == true)
                         {
                             vypisovaný += '┼';
                         }
-                        else if (ohraničeníPředchozí[0] == false && ohraničeníPředchozí[1] == true && ohraničeníPředchozíPředchozí[2] == false && ohraničeníPředchozíPředchozí[3] == true)
+                        else if (ohraničeníPolíčka[0] == false && ohraničeníPolíčka[1] == true && ohraničeníVlevoNahoře[2] == false && ohraničeníVlevoNahoře[3] == true)
                         {
                             vypisovaný += '─';
                         }
-                        else if (ohraničeníPředchozí[0] == true && ohraničeníPředchozí[1] == false && ohraničeníPředchozíPředchozí[2] == true && ohraničeníPředchozíPředchozí[3] == false)
+                        else if (ohraničeníPolíčka[0] == true && ohraničeníPolíčka[1] == false && ohraničeníVlevoNahoře[2] == true && ohraničeníVlevoNahoře[3] == false)
                         {
                             vypisovaný += '│';
                         }
-                        else if (ohraničeníPředchozí[0] == true && ohraničeníPředchozí[1] == true && ohraničeníPředchozíPředchozí[2] == false && ohraničeníPředchozíPředchozí[3] == false)
+                        else if (ohraničeníPolíčka[0] == true && ohraničeníPolíčka[1] == true && ohraničeníVlevoNahoře[2] == false && ohraničeníVlevoNahoře[3] == false)
                         {
                             vypisovaný += '┌';
                         }
-                        else if (ohraničeníPředchozí[0] == true && ohraničeníPředchozí[1] == false && ohraničeníPředchozíPředchozí[2] == false && ohraničeníPředchozíPředchozí[3] == true)
+                        else if (ohraničeníPolíčka[0] == true && ohraničeníPolíčka[1] == false && ohraničeníVlevoNahoře[2] == false && ohraničeníVlevoNahoře[3] == true)
                         {
                             vypisovaný += '┐';
                         }
-                        else if (ohraničeníPředchozí[0] == false && ohraničeníPředchozí[1] == true && ohraničeníPředchozíPředchozí[2] == true && ohraničeníPředchozíPředchozí[3] == false)
+                        else if (ohraničeníPolíčka[0] == false && ohraničeníPolíčka[1] == true && ohraničeníVlevoNahoře[2] == true && ohraničeníVlevoNahoře[3] == false)
                         {
                             vypisovaný += '└';
                         }
-                        else if (ohraničeníPředchozí[0] == false && ohraničeníPředchozí[1] == false && ohraničeníPředchozíPředchozí[2] == true && ohraničeníPředchozíPředchozí[3] == true)
+                        else if (ohraničeníPolíčka[0] == false && ohraničeníPolíčka[1] == false && ohraničeníVlevoNahoře[2] == true && ohraničeníVlevoNahoře[3] == true)
                         {
                             vypisovaný += '┘';
                         }
-                        else if (ohraničeníPředchozí[0] == true && ohraničeníPředchozí[1] == true && ohraničeníPředchozíPředchozí[2] == false && ohraničeníPředchozíPředchozí[3] == true)
+                        else if (ohraničeníPolíčka[0] == true && ohraničeníPolíčka[1] == true && ohraničeníVlevoNahoře[2] == false && ohraničeníVlevoNahoře[3] == true)
                         {
                             vypisovaný += '┬';
                         }
-                        else if (ohraničeníPředchozí[0] == true && ohraničeníPředchozí[1] == false && ohraničeníPředchozíPředchozí[2] == true && ohraničeníPředchozíPředchozí[3] == true)
+                        else if (ohraničeníPolíčka[0] == true && ohraničeníPolíčka[1] == false && ohraničeníVlevoNahoře[2] == true && ohraničeníVlevoNahoře[3] == true)
                         {
                             vypisovaný += '┤';
                         }
-                        else if (ohraničeníPředchozí[0] == true && ohraničeníPředchozí[1] == true && ohraničeníPředchozíPředchozí[2] == true && ohraničeníPředchozíPředchozí[3] == false)
+                        else if (ohraničeníPolíčka[0] == true && ohraničeníPolíčka[1] == true && ohraničeníVlevoNahoře[2] == true && ohraničeníVlevoNahoře[3] == false)
                         {
                             vypisovaný += '├';
                         }
-                        else if (ohraničeníPředchozí[0] == false && ohraničeníPředchozí[1] == true && ohraničeníPředchozíPředchozí[2] == true && ohraničeníPředchozíPředchozí[3] == true)
+                        else if (ohraničeníPolíčka[0] == false && ohraničeníPolíčka[1] == true && ohraničeníVlevoNahoře[2] == true && ohraničeníVlevoNahoře[3] == true)
                         {
                             vypisovaný += '┴';
                         }
@@ -1222,7 +1222,7 @@ namespace Projekt.Hry
                         }
                     }
 
-                    if (ohraničeníPředchozí[1])
+                    if (ohraničeníPolíčka[1])
                     {
                         vypisovaný += "───";
                     }
@@ -1296,9 +1296,9 @@ namespace Projekt.Hry
                 žádost.Timeout = 16000;
 
                 using (HttpWebResponse odpověď = (HttpWebResponse)žádost.GetResponse())
-                using (Stream data1 = odpověď.GetResponseStream())
+                using (Stream proudOdpovědi = odpověď.GetResponseStream())
                 {
-                    StreamReader reader = new StreamReader(data1);
+                    StreamReader reader = new StreamReader(proudOdpovědi);
                     string text = reader.ReadToEnd();
 
                     // Only "ok" and "error" are recognised. Any other reply maps to NeznámáChyba.

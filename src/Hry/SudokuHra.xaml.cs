@@ -185,11 +185,11 @@ namespace Projekt.Hry
                     bool[] ohraničení = sudoku.Ohraničení(souřadnice);
                     Číslo číslo = sudoku.Přečti(souřadnice);
 
-                    TextBlock světlaBuňky = new TextBlock();
+                    TextBlock textBuňky = new TextBlock();
                     if (číslo.Vyplnění == Vyplnění.Předvyplněno)
                     {
-                        světlaBuňky.Text = číslo.Hodnota.Value.ToString();
-                        světlaBuňky.SetBinding(TextBlock.ForegroundProperty, barvaPředvyplněno);
+                        textBuňky.Text = číslo.Hodnota.Value.ToString();
+                        textBuňky.SetBinding(TextBlock.ForegroundProperty, barvaPředvyplněno);
                         čísla.Add(souřadnice, číslo);
                     }
                     else
@@ -198,9 +198,9 @@ namespace Projekt.Hry
                     // Size 9 keeps the default font. Below 9 the size shrinks by 9 per step from
                     // 80: Velikost 4 gives 80, 6 gives 62, 8 gives 44.
                     if (sudoku.Velikost > 9)
-                        světlaBuňky.FontSize = 20;
+                        textBuňky.FontSize = 20;
                     if (sudoku.Velikost < 9)
-                        světlaBuňky.FontSize = 80 - (sudoku.Velikost - 4) * 9;
+                        textBuňky.FontSize = 80 - (sudoku.Velikost - 4) * 9;
 
                     if (ohraničení[0]) ohraničeníLevá = 2;
                     if (ohraničení[1]) ohraničeníHorní = 2;
@@ -214,7 +214,7 @@ namespace Projekt.Hry
                         ohraničeníLevá, ohraničeníHorní, 
                         ohraničeníPravá, ohraničeníDolní
                     );
-                    border.Child = světlaBuňky;
+                    border.Child = textBuňky;
                     // Double-clicking raises a single click first, so the cell is already selected
                     // when the ClickCount > 1 branch runs.
                     border.MouseLeftButtonDown += (object s, MouseButtonEventArgs e) => 
@@ -552,12 +552,12 @@ namespace Projekt.Hry
 
                 if (sudoku.Přečti(souřadnice).Vyplnění != Vyplnění.Předvyplněno)
                 {
-                    Byte číslo2 = Byte.Parse(číslo.Groups[2].Value);
+                    Byte číslice = Byte.Parse(číslo.Groups[2].Value);
                     // On boards up to 9 only 1..Velikost is accepted, and it replaces whatever the
                     // cell held.
-                    if (číslo2 <= sudoku.Velikost && sudoku.Velikost < 10 && číslo2 > 0)
+                    if (číslice <= sudoku.Velikost && sudoku.Velikost < 10 && číslice > 0)
                     {
-                        text.Text = číslo2.ToString();
+                        text.Text = číslice.ToString();
                         e.Handled = true;
                     }
                     else if (sudoku.Velikost > 9)
@@ -567,23 +567,23 @@ namespace Projekt.Hry
                         // with Velikost 16: "1" then "6" gives "16"; "1" then "7" would be 17 >
                         // 16, so it restarts as "7"; "2" then "0" gives 20 > 16 and zero cannot
                         // start an entry, so it is ignored.
-                        if ((text.Text.Length == 0 || text.Text.Length == 2) && číslo2 > 0)
+                        if ((text.Text.Length == 0 || text.Text.Length == 2) && číslice > 0)
                         {
-                            text.Text = číslo2.ToString();
+                            text.Text = číslice.ToString();
                             e.Handled = true;
                         }
                         else if (text.Text.Length == 1)
                         {
-                            String destaCíslo = text.Text + číslo2.ToString();
-                            Byte dvojčíslí = Byte.Parse(destaCíslo);
+                            String textDvojčíslí = text.Text + číslice.ToString();
+                            Byte dvojčíslí = Byte.Parse(textDvojčíslí);
                             if (dvojčíslí <= sudoku.Velikost)
                             {
-                                text.Text = destaCíslo;
+                                text.Text = textDvojčíslí;
                                 e.Handled = true;
                             }
-                            else if (číslo2 > 0)
+                            else if (číslice > 0)
                             {
-                                text.Text = číslo2.ToString();
+                                text.Text = číslice.ToString();
                                 e.Handled = true;
                             }
                         }
@@ -693,18 +693,18 @@ namespace Projekt.Hry
 
                 foreach (KeyValuePair<XY, Číslo> pár in čísla)
                 {
-                    XY policko = pár.Key;
-                    Číslo cislo = pár.Value;
+                    XY políčko = pár.Key;
+                    Číslo číslo = pár.Value;
                     writer.WriteStartElement("Políčko");
 
-                    writer.WriteAttributeString("X", policko.X.ToString());
-                    writer.WriteAttributeString("Y", policko.Y.ToString());
-                    writer.WriteAttributeString("Hodnota", cislo.Hodnota.ToString());
-                    writer.WriteAttributeString("Vyplnění", cislo.Vyplnění.ToString());
-                    if (cislo.Čísla != null && cislo.Čísla.Count > 0)
+                    writer.WriteAttributeString("X", políčko.X.ToString());
+                    writer.WriteAttributeString("Y", políčko.Y.ToString());
+                    writer.WriteAttributeString("Hodnota", číslo.Hodnota.ToString());
+                    writer.WriteAttributeString("Vyplnění", číslo.Vyplnění.ToString());
+                    if (číslo.Čísla != null && číslo.Čísla.Count > 0)
                     {
-                        foreach (int cislo2 in cislo.Čísla)
-                            writer.WriteElementString("Číslo", cislo2.ToString());
+                        foreach (int kandidát in číslo.Čísla)
+                            writer.WriteElementString("Číslo", kandidát.ToString());
                     }
 
                     writer.WriteEndElement();
@@ -748,17 +748,17 @@ namespace Projekt.Hry
                             if (čtečka.IsStartElement("Číslo"))
                             {
                                 Int32 x, y, hodnota;
-                                Vyplnění vyplněnoC;
+                                Vyplnění vyplněníČísla;
                                 if (!Int32.TryParse(čtečka.GetAttribute("X"), out x) ||
                                     !Int32.TryParse(čtečka.GetAttribute("Y"), out y) ||
                                     !Int32.TryParse(čtečka.GetAttribute("Hodnota"), out hodnota) ||
-                                    !Enum.TryParse(čtečka.GetAttribute("Vyplnění"), out vyplněnoC))
+                                    !Enum.TryParse(čtečka.GetAttribute("Vyplnění"), out vyplněníČísla))
                                 {
                                     throw new FormatException();
                                 }
 
                                 hodnotyNaPolíčkách[x, y] = hodnota;
-                                vyplnění[x, y] = vyplněnoC;
+                                vyplnění[x, y] = vyplněníČísla;
                             }
                             // Skip moves past the current element, so unknown elements in these
                             // loops are ignored.
@@ -809,15 +809,15 @@ namespace Projekt.Hry
                     !Byte.TryParse(čtečka.GetAttribute("Sekundy"), out var sekundy))
                     throw new FormatException();
 
-                SudokuHra sudoku = new SudokuHra(new Sudoku(velikost, oblasti, hodnotyNaPolíčkách, vyplnění, diagonálně, tvar, obtížnost), barvy);
+                SudokuHra hra = new SudokuHra(new Sudoku(velikost, oblasti, hodnotyNaPolíčkách, vyplnění, diagonálně, tvar, obtížnost), barvy);
                 // Drops the entries the constructor built, so the saved Políčko elements replace
                 // them. A duplicate X,Y pair would make Add throw.
-                sudoku.čísla.Clear();
-                sudoku.místoUložení = místoUložení;
+                hra.čísla.Clear();
+                hra.místoUložení = místoUložení;
                 // Set after construction to override the zeroed clock. Minuty and Sekundy are
                 // parsed as Int16 and Byte to match these properties.
-                sudoku.Minuty = minuty;
-                sudoku.Sekundy = sekundy;
+                hra.Minuty = minuty;
+                hra.Sekundy = sekundy;
 
                 čtečka.ReadStartElement();
                 while (čtečka.IsStartElement())
@@ -834,8 +834,8 @@ namespace Projekt.Hry
                         {
                             throw new FormatException();
                         }
-                        if (Int32.TryParse(čtečka.GetAttribute("Hodnota"), out var hodnota2))
-                            hodnota = hodnota2;
+                        if (Int32.TryParse(čtečka.GetAttribute("Hodnota"), out var načtenáHodnota))
+                            hodnota = načtenáHodnota;
 
                         // A self-closing Políčko leaves its number list null.
                         if (!čtečka.IsEmptyElement)
@@ -859,18 +859,18 @@ namespace Projekt.Hry
                         }
 
                         XY xy = new XY(x, y);
-                        sudoku.čísla.Add(xy, new Číslo(hodnota, vyplněníPolíčka, čísla));
-                        ((TextBlock)sudoku.políčka[xy].Child).Text = hodnota.ToString();
+                        hra.čísla.Add(xy, new Číslo(hodnota, vyplněníPolíčka, čísla));
+                        ((TextBlock)hra.políčka[xy].Child).Text = hodnota.ToString();
                         if (čísla != null && čísla.Count > 0)
                         {
-                            sudoku.kandidáti.Add(xy);
-                            sudoku.ZobrazitKandidáty(xy);
+                            hra.kandidáti.Add(xy);
+                            hra.ZobrazitKandidáty(xy);
                         }
                     }
                     čtečka.Skip();
                 }
 
-                return sudoku;
+                return hra;
             }
         }
 

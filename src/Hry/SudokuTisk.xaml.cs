@@ -68,16 +68,16 @@ namespace Projekt.Hry {
                         okraj_d = 2;
                     }
 
-                    var grid = new Border();
-                    grid.Background = Barva(hra.BarvaBuňka, barvy);
-                    grid.BorderBrush = Barva(hra.BarvaOhraničení, barvy);
-                    grid.BorderThickness = new Thickness(okraj_s, okraj_h, okraj_p, okraj_d);
-                    grid.Child = textblok;
+                    var border = new Border();
+                    border.Background = Barva(hra.BarvaBuňka, barvy);
+                    border.BorderBrush = Barva(hra.BarvaOhraničení, barvy);
+                    border.BorderThickness = new Thickness(okraj_s, okraj_h, okraj_p, okraj_d);
+                    border.Child = textblok;
 
-                    Grid.SetColumn(grid, x);
-                    Grid.SetRow(grid, y);
+                    Grid.SetColumn(border, x);
+                    Grid.SetRow(border, y);
 
-                    mřížka.Children.Add(grid);
+                    mřížka.Children.Add(border);
                 }
             }
 

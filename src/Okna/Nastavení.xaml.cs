@@ -38,11 +38,11 @@ namespace Projekt.Okna {
         }
 
         private void NačístJazyky() {
-            var datoteky = Třídy.Jazyk.Seznam;
+            var soubory = Třídy.Jazyk.Seznam;
             Třídy.Jazyk jazyk;
 
-            foreach (var datoteka in datoteky) {
-                if (Třídy.Jazyk.ZkusitNačíst(System.IO.Path.GetFileNameWithoutExtension(datoteka.Name), out jazyk)) {
+            foreach (var soubor in soubory) {
+                if (Třídy.Jazyk.ZkusitNačíst(System.IO.Path.GetFileNameWithoutExtension(soubor.Name), out jazyk)) {
                     if (jazyk.StavTextů != StavTextů.Úplné) { jazyk.DoplnitTexty("en"); }
                     jazyky.Add(jazyk.Jméno, jazyk);
                 }
@@ -114,11 +114,11 @@ namespace Projekt.Okna {
         private void ZobrazitColorDialog(object sender, EventArgs e) {
             try {
                 var barva_okraje = (Border)sender;
-                var barva_ = ((SolidColorBrush)barva_okraje.Background).Color;
+                var barva = ((SolidColorBrush)barva_okraje.Background).Color;
 
                 var dialog = new Forms.ColorDialog();
 
-                dialog.Color = System.Drawing.Color.FromArgb(barva_.A, barva_.R, barva_.G, barva_.B);
+                dialog.Color = System.Drawing.Color.FromArgb(barva.A, barva.R, barva.G, barva.B);
 
                 if (dialog.ShowDialog() == Forms.DialogResult.OK) {
                     barva_okraje.Background = new SolidColorBrush(Color.FromArgb(dialog.Color.A, dialog.Color.R, dialog.Color.G, dialog.Color.B));

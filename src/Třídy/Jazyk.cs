@@ -336,7 +336,7 @@ namespace Projekt.Třídy
 
             var texty = new Dictionary<string, string>();
             string jméno = string.Empty;
-            string kód_ = string.Empty;
+            string kódJazyka = string.Empty;
             foreach (Match match in matches)
             {
                 string klíč = match.Groups[1].Value;
@@ -345,7 +345,7 @@ namespace Projekt.Třídy
                 {
                     // Metadata, not texts. A later line overrides an earlier one.
                     case "language.name": jméno = hodnota; continue;
-                    case "language.code": kód_ = hodnota; continue;
+                    case "language.code": kódJazyka = hodnota; continue;
                 }
                 // Unknown keys are dropped. A listed key appearing twice makes Add throw, so the
                 // whole load fails.
@@ -359,13 +359,13 @@ namespace Projekt.Třídy
             }
 
             // Both metadata entries are required, even if every text is present.
-            if (string.IsNullOrWhiteSpace(jméno) || string.IsNullOrWhiteSpace(kód_))
+            if (string.IsNullOrWhiteSpace(jméno) || string.IsNullOrWhiteSpace(kódJazyka))
             {
                 throw new InvalidDataException("Language file has an incorrect format.");
             }
 
             // The stored code comes from inside the file and may differ from the file name.
-            return new Jazyk(jméno, kód_, texty);
+            return new Jazyk(jméno, kódJazyka, texty);
         }
 
         public static bool ZkusitNačíst(string kód, out Jazyk jazyk)
